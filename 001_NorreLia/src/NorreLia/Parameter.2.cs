@@ -1,0 +1,29 @@
+namespace NorreLia {
+    /// <summary>
+    /// NONE is value 0, the default for an unset parameter type.
+    /// </summary>
+    public enum ParameterTypes {
+        NONE,
+        TEXT,
+        NUMBER,
+        COLOR,
+        DATE,
+        WEEKDAY,
+        MONTH,
+        STATE,
+        YESNO,
+        FILENAME,
+        POSITION,
+        FONT
+    }
+
+    /// <summary>
+    /// N_A is value 0, the default for an unset position.
+    /// </summary>
+    public enum Positions {
+        N_A,
+        TOP,
+        BOTTOM,
+        BACKGROUND
+    }
+}
