@@ -417,7 +417,7 @@ namespace Mivolix
 
 
             // Write message (string) to a log file
-            public static void WriteToLogFile(string message, string messageType = "Info")
+            public static void WriteToLogFile(string message, string Info = "Info")
             {
                 // Empty messages are dropped, which also keeps the Substring calls below from
                 // going out of range.
@@ -460,13 +460,13 @@ namespace Mivolix
                 if (message.Substring(0, 1) != "#")
                 {
                     // Log message according to message type
-                    if (messageType.Substring(0, 1).ToUpper() == "E")
+                    if (Info.Substring(0, 1).ToUpper() == "E")
                     {
                         log.Error(message);
                     }
                     else
                     {
-                        if (messageType.Substring(0, 1).ToUpper() == "W")
+                        if (Info.Substring(0, 1).ToUpper() == "W")
                         {
                             log.Warn(message);
                         }
@@ -479,9 +479,9 @@ namespace Mivolix
             }
 
             // Write the binary contents of the provided array to the log file as a base64 string
-            public static void WriteToLogFileBinaryData(byte[] data, string messageType = "Info")
+            public static void WriteToLogFileBinaryData(byte[] data, string Info = "Info")
             {
-                WriteToLogFile(Convert.ToBase64String(data), messageType);
+                WriteToLogFile(Convert.ToBase64String(data), Info);
             }
 
             public static string GetCurrentLogFile()

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace NorreLia
 {
-  public class LicenseInfo
+  public partial class LicenseInfo
   {
     /// <summary>
     /// The values are serialized by name through StringEnumConverter, so renaming a member changes
