@@ -339,12 +339,14 @@ namespace NorreLia
 
                                                     // remove command
                                                     newData = new byte[data.Length - commandLength];
-                                                    Array.Copy(data, 0, newData, 0, data.Length - i);
+                                                    Array.Copy(data, 0, newData, 0, i);
                                                     Array.Copy(data, i + commandLength, newData, i, data.Length - i - commandLength);
                                                     data = newData;
 
-                                                    // adjust index bacause command has been removed
+                                                    // adjust indexes bacause command has been removed
                                                     colorCommandIndex -= commandLength;
+                                                    index -= commandLength;
+                                                    indexShift -= commandLength;
                                                     break;
                                                 }
                                             }
@@ -459,12 +461,14 @@ namespace NorreLia
 
                                                     // remove command
                                                     newData = new byte[data.Length - commandLength];
-                                                    Array.Copy(data, 0, newData, 0, data.Length - i);
+                                                    Array.Copy(data, 0, newData, 0, i);
                                                     Array.Copy(data, i + commandLength, newData, i, data.Length - i - commandLength);
                                                     data = newData;
 
-                                                    // adjust index bacause command has been removed
+                                                    // adjust indexes bacause command has been removed
                                                     colorCommandIndex -= commandLength;
+                                                    index -= commandLength;
+                                                    indexShift -= commandLength;
                                                     break;
                                                 }
                                             }
