@@ -217,8 +217,8 @@ namespace NorreLia
         }
 
         /// <summary>
-        /// Triggers not listed, such as ALWAYS or COUNT_LIMIT, pass without their parameters being
-        /// checked. On failure, the parameter's error is stored.
+        /// ALWAYS and the triggers not listed, such as COUNT_LIMIT, pass without their parameters
+        /// being checked. On failure, the parameter's error is stored.
         /// </summary>
         public bool Validate()
         {
@@ -238,11 +238,10 @@ namespace NorreLia
                         return false;
                     }
                     break;
-                case Triggers.ON_WEEKDAY:
-                case Triggers.ON_MONTH:
-                case Triggers.VERIFIED:
-                case Triggers.PRINTED:
-                case Triggers.EXCEPTION:
+                case Triggers.WEEKDAY:
+                case Triggers.MONTH:
+                case Triggers.STATE:
+                case Triggers.TEXT_EXISTS:
                     if (!m_triggerParameter1.Validate())
                     {
                         m_lastErrorMessage = m_triggerParameter1.LastErrorMessage;

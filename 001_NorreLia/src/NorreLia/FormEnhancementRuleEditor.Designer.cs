@@ -33,7 +33,7 @@ namespace NorreLia
             this.textBoxRuleName = new System.Windows.Forms.TextBox();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.buttonOk = new System.Windows.Forms.Button();
-            this.groupBoxAction = new NorreLia.CustomGroupBox();
+            this.groupBoxAction = new CustomGroupBox();
             this.richTextBoxInstructions = new System.Windows.Forms.RichTextBox();
             this.labelInstructions = new System.Windows.Forms.Label();
             this.panelModifyText = new System.Windows.Forms.Panel();
@@ -200,6 +200,7 @@ namespace NorreLia
             this.textBoxParameter2.ReadOnly = true;
             this.textBoxParameter2.Size = new System.Drawing.Size(345, 22);
             this.textBoxParameter2.TabIndex = 3;
+            this.textBoxParameter2.DoubleClick += new System.EventHandler(this.textBoxParameter2_DoubleClick);
             // 
             // textBoxParameter1
             // 
@@ -274,6 +275,7 @@ namespace NorreLia
             this.textBoxImageFileName.ReadOnly = true;
             this.textBoxImageFileName.Size = new System.Drawing.Size(252, 22);
             this.textBoxImageFileName.TabIndex = 6;
+            this.textBoxImageFileName.DoubleClick += new System.EventHandler(this.textBoxImageFileName_DoubleClick);
             // 
             // label6
             // 

@@ -25,7 +25,7 @@ namespace NorreLia
             LicenseInfo licenseInfo = new LicenseInfo();
             licenseInfo.Retrieve();
 
-            bool needToAgreeEULA = (licenseInfo.Status == LicenseInfo.LicenseStatus.NoAgreementToEULA);
+            bool needToAgreeEULA = (licenseInfo.Status == LicenseInfo.LicenseStatus.NoEULA);
             // Any other status except the consent one leads to the licence key dialog.
             bool permitted = (licenseInfo.Status == LicenseInfo.LicenseStatus.TrialLicense) ||
                                 (licenseInfo.Status == LicenseInfo.LicenseStatus.Licensed);
