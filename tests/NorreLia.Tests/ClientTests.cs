@@ -158,7 +158,7 @@ public class ClientTests
             Assert.DoesNotContain("Halloween", groups);
             Assert.Contains("\"GroupConditionsOperator\":1", groups);
             Assert.Contains("\"RuleName\":\"Logo\"", groups);
-            Assert.Contains("SecondaryLabel_200.png", groups);
+            Assert.Contains("SecondaryLabel_" + Configuration.Instance.PrinterResolution + ".png", groups);
 
             // Closing with changes that were not applied asks first.
             Find<TextBox>(form, "textBoxGroupName").Text = "Spring";

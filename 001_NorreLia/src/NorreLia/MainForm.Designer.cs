@@ -72,7 +72,7 @@ namespace NorreLia
             this.buttonLicenseKey = new System.Windows.Forms.Button();
             this.buttonDeactivate = new System.Windows.Forms.Button();
             this.buttonSaveDeactivationRequest = new System.Windows.Forms.Button();
-            this.textBoxLog = new System.Windows.Forms.TextBox();
+            this.listBoxLog = new System.Windows.Forms.ListBox();
             this.buttonRefreshLog = new System.Windows.Forms.Button();
             this.menuStrip.SuspendLayout();
             this.statusStrip.SuspendLayout();
@@ -145,7 +145,7 @@ namespace NorreLia
             this.tabPageLicense.Controls.Add(this.buttonSaveDeactivationRequest);
             this.tabPageLicense.Name = "tabPageLicense";
             this.tabPageLicense.Text = "LICENSE";
-            this.tabPageLog.Controls.Add(this.textBoxLog);
+            this.tabPageLog.Controls.Add(this.listBoxLog);
             this.tabPageLog.Controls.Add(this.buttonRefreshLog);
             this.tabPageLog.Name = "tabPageLog";
             this.tabPageLog.Text = "LOG";
@@ -353,14 +353,11 @@ namespace NorreLia
             this.buttonSaveDeactivationRequest.Text = "SAVE_DEACTIVATION_REQUEST";
             this.buttonSaveDeactivationRequest.UseVisualStyleBackColor = true;
             this.buttonSaveDeactivationRequest.Click += new System.EventHandler(this.buttonSaveDeactivationRequest_Click);
-            this.textBoxLog.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
-            this.textBoxLog.Location = new System.Drawing.Point(8, 8);
-            this.textBoxLog.Multiline = true;
-            this.textBoxLog.Name = "textBoxLog";
-            this.textBoxLog.ReadOnly = true;
-            this.textBoxLog.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-            this.textBoxLog.Size = new System.Drawing.Size(760, 380);
-            this.textBoxLog.WordWrap = false;
+            this.listBoxLog.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.listBoxLog.Location = new System.Drawing.Point(8, 8);
+            this.listBoxLog.HorizontalScrollbar = true;
+            this.listBoxLog.Name = "listBoxLog";
+            this.listBoxLog.Size = new System.Drawing.Size(760, 380);
             this.buttonRefreshLog.Location = new System.Drawing.Point(8, 396);
             this.buttonRefreshLog.Name = "buttonRefreshLog";
             this.buttonRefreshLog.Size = new System.Drawing.Size(96, 28);
@@ -442,7 +439,7 @@ namespace NorreLia
         private System.Windows.Forms.Button buttonLicenseKey;
         private System.Windows.Forms.Button buttonDeactivate;
         private System.Windows.Forms.Button buttonSaveDeactivationRequest;
-        private System.Windows.Forms.TextBox textBoxLog;
+        private System.Windows.Forms.ListBox listBoxLog;
         private System.Windows.Forms.Button buttonRefreshLog;
     }
 }

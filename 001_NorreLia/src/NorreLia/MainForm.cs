@@ -416,7 +416,8 @@ namespace NorreLia
         #region Log and Printer Queue
         private void buttonRefreshLog_Click(object sender, EventArgs e)
         {
-            textBoxLog.Text = LogFile.Retrieve();
+            listBoxLog.Items.Clear();
+            listBoxLog.Items.AddRange(LogFile.Retrieve().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
 
         private void toolStripMenuItemInstallPrinterQueue_Click(object sender, EventArgs e)
