@@ -20,11 +20,6 @@ public class ClientTests
         m_service = service;
     }
 
-    private static string Resource(string key)
-    {
-        return NorreLia.Properties.Resources.ResourceManager.GetString(key);
-    }
-
     private static void RunProgramMain()
     {
         typeof(FormLicenseKeyDialog).Assembly.GetType("NorreLia.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);

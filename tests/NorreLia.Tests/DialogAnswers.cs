@@ -16,6 +16,11 @@ public class ClientCollection : ICollectionFixture<ServiceHost>
 /// </summary>
 public static class User
 {
+    public static string Resource(string key)
+    {
+        return NorreLia.Properties.Resources.ResourceManager.GetString(key);
+    }
+
     public static T Find<T>(Control parent, string name) where T : class
     {
         return parent.Controls.Find(name, true).Single() as T;

@@ -7,13 +7,6 @@ using Xunit;
 [Collection("Client")]
 public class EnhancementGroupListTests
 {
-    private readonly ServiceHost m_service;
-
-    public EnhancementGroupListTests(ServiceHost service)
-    {
-        m_service = service;
-    }
-
     private static EnhancementGroup AddGroup(EnhancementGroupList groups, string name)
     {
         EnhancementGroup group = groups.AddNewGroup(name);

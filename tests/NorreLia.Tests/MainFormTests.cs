@@ -23,11 +23,6 @@ public class MainFormTests
         m_service = service;
     }
 
-    private static string Resource(string key)
-    {
-        return NorreLia.Properties.Resources.ResourceManager.GetString(key);
-    }
-
     private static ToolStripMenuItem MenuItem(MainForm form, string name)
     {
         return (ToolStripMenuItem)form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Name == name);
@@ -89,7 +84,6 @@ public class MainFormTests
             Assert.Equal(300, (int)settings["PrinterResolution"]);
             Assert.True((bool)settings["Active"]);
             Assert.Equal("^XA^S(CLR,R,300^S(CLR,P,300^S(CLR,Z,300^S(CLS,L,1500^S(CLS,P,900^XZ", System.Text.Encoding.ASCII.GetString(m_service.Documents(1).Single()));
-            form.Dispose();
         }
     }
 
@@ -114,7 +108,6 @@ public class MainFormTests
                 Click(dialog, "buttonCancel");
             });
             Assert.Equal(nameof(FormLicenseKeyDialog), opened[0]);
-            form.Dispose();
         }
         File.Delete(fileName);
     }
@@ -133,7 +126,6 @@ public class MainFormTests
             writer.Join();
             Application.DoEvents();
             Assert.Equal("Written on another thread", form.MainMenuStrip.Parent.Controls.OfType<StatusStrip>().Single().Items["toolStripStatusLabelDataReceived"].Text);
-            form.Dispose();
         }
     }
 
@@ -145,7 +137,6 @@ public class MainFormTests
             form.Show();
             Assert.StartsWith("ERROR: ", Answering(() => MenuItem(form, "toolStripMenuItemInstallPrinterQueue").PerformClick()).Single());
             Assert.Equal(new[] { "" }, Answering(() => MenuItem(form, "toolStripMenuItemRemovePrinterQueue").PerformClick()));
-            form.Dispose();
         }
     }
 }

@@ -874,7 +874,10 @@ namespace NorreLia
                     catch (Exception ex)
                     {
                         // Where access rules are not supported (Mono), the folders are made without them.
-                        if (ex is PlatformNotSupportedException) Directory.CreateDirectory(s_strSaveFolder);
+                        if (ex is PlatformNotSupportedException)
+                        {
+                            Directory.CreateDirectory(s_strSaveFolder);
+                        }
                         LogFile.WriteToLogFile($"Unable to create directory {s_strSaveFolder}", "Info");
                     }
                 }
