@@ -82,13 +82,17 @@ public sealed class ServiceHost : IDisposable
     /// <summary>
     /// Sends print data on one connection and closes it, as a printing application does.
     /// </summary>
-    public static void Print(string data)
+    public static void Print(byte[] data)
     {
         using (TcpClient client = new TcpClient("127.0.0.1", 9100))
         {
-            byte[] bytes = Encoding.ASCII.GetBytes(data);
-            client.GetStream().Write(bytes, 0, bytes.Length);
+            client.GetStream().Write(data, 0, data.Length);
         }
+    }
+
+    public static void Print(string data)
+    {
+        Print(Encoding.ASCII.GetBytes(data));
     }
 
     /// <summary>

@@ -70,11 +70,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
         }
         byte[] header = Encoding.ASCII.GetBytes("~DYR:LOGO,B,P," + png.Length + ",0,");
         byte[] job = Encoding.ASCII.GetBytes("^XA^FO0,0^IMR:LOGO.PNG^FS^XZ");
-        using (var client = new System.Net.Sockets.TcpClient("127.0.0.1", 9100))
-        {
-            byte[] data = header.Concat(png).Concat(job).ToArray();
-            client.GetStream().Write(data, 0, data.Length);
-        }
+        ServiceHost.Print(header.Concat(png).Concat(job).ToArray());
 
         byte[][] documents = m_service.Documents(2);
         string download = Encoding.ASCII.GetString(documents[0]);
