@@ -118,7 +118,9 @@ public class MainFormTests
         using (MainForm form = ShowMainForm("tabPageLog"))
         {
             ServiceHost.Command("getservice");
-            Click(form, "buttonRefreshLog");
+            Button refresh = Find<Button>(form, "buttonRefreshLog");
+            Assert.True(refresh.Parent.ClientRectangle.Contains(refresh.Bounds) && !refresh.Bounds.IntersectsWith(Find<ListBox>(form, "listBoxLog").Bounds), "The Refresh button is covered or outside its tab page");
+            refresh.PerformClick();
             Assert.Contains(Find<ListBox>(form, "listBoxLog").Items.Cast<string>(), line => line.EndsWith("Command getservice from 127.0.0.1 -> ''"));
 
             Thread writer = new Thread(() => LogFile.WriteToLogFile("Written on another thread"));

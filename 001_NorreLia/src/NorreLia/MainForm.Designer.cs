@@ -353,7 +353,6 @@ namespace NorreLia
             this.buttonSaveDeactivationRequest.Text = "SAVE_DEACTIVATION_REQUEST";
             this.buttonSaveDeactivationRequest.UseVisualStyleBackColor = true;
             this.buttonSaveDeactivationRequest.Click += new System.EventHandler(this.buttonSaveDeactivationRequest_Click);
-            this.listBoxLog.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
             this.listBoxLog.Location = new System.Drawing.Point(8, 8);
             this.listBoxLog.HorizontalScrollbar = true;
             this.listBoxLog.Name = "listBoxLog";
