@@ -27,6 +27,8 @@ namespace NetFwTypeLib
         NET_FW_ACTION_ Action { get; set; }
         bool Enabled { get; set; }
         string InterfaceTypes { get; set; }
+        int Protocol { get; set; }
+        string LocalPorts { get; set; }
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>
@@ -117,6 +118,10 @@ public class EnhancementProcessorTests
     public void LabelWithoutFieldsOnlyLosesItsSizeCommands()
     {
         Assert.Equal("^XA^XZ", Process("^XA^IDR:DWA.GRF^LL1181^PW830^S(CLR,Z,600^XZ", Rule(Actions.REPLACE_TEXT, "A", "B")));
+        // Commands that end the data are removed too.
+        Task<string> last = Task.Run(() => Process("^XA^S(CLR,Z,600^IDR:DWA.GRF", Rule(Actions.REPLACE_TEXT, "A", "B")));
+        Assert.True(last.Wait(5000), "Removing the last command did not end");
+        Assert.Equal("^XA", last.Result);
     }
 
     [Fact]
@@ -129,6 +134,9 @@ public class EnhancementProcessorTests
         Assert.Contains("^FDEarth one^FS^FO1,50^FDWhirled and Ward two^FS", result);
         result = Process("^XA^FO1,1^FDWorld one^FS^FO1,50^FDWorld two^FS^XZ", Rule(Actions.REPLACE_TEXT, "W*d", "Planet", wildcards: true));
         Assert.Contains("^FDPlanet one^FS^FO1,50^FDPlanet two^FS", result);
+        // Fields on lines of their own.
+        result = Process("^XA\r\n^FO1,1^FDWorld one^FS\r\n^FO1,50^FDWorld two^FS\r\n^XZ", Rule(Actions.REPLACE_TEXT, "W*d", "Planet", wildcards: true));
+        Assert.Contains("^FDPlanet one^FS\r\n^FO1,50^FDPlanet two^FS", result);
     }
 
     [Fact]
@@ -139,6 +147,9 @@ public class EnhancementProcessorTests
         Assert.Contains("^F(C0,0,0,255,N,255,255,0,255,N^FDHello", Process(Label, Rule(Actions.HIGHLIGHT_TEXT, "Hello", "255,255,0")));
         // An existing colour command keeps its other colour.
         Assert.Equal(LabelSize + "^FO1,1^F(C9,9,9,255,N,255,255,0,255,N^FDHello^FS^XZ", Process("^XA^FO1,1^F(C9,9,9,255,N,1,2,3,255,N^FDHello^FS^XZ", Rule(Actions.HIGHLIGHT_TEXT, "Hello", "255,255,0")));
+        // Existing colour commands of several fields are replaced, each in its own field.
+        Assert.Equal(LabelSize + "^FO1,1^F(C255,0,0,255,N,1,2,3,255, N^FDWorld^FS^FO1,50^F(C255,0,0,255,N,4,5,6,255, N^FDWord^FS^XZ",
+            Process("^XA^FO1,1^F(C9,9,9,255,N,1,2,3,255,N^FDWorld^FS^FO1,50^F(C9,9,9,255,N,4,5,6,255,N^FDWord^FS^XZ", Rule(Actions.COLOR_TEXT, "W*d", "255,0,0", wildcards: true)));
         // Bar code data is not coloured.
         Assert.DoesNotContain("^F(C", Process("^XA^FO1,1^BCN,100^FD12345^FS^XZ", Rule(Actions.COLOR_TEXT, "123", "255,0,0")));
     }
@@ -147,6 +158,8 @@ public class EnhancementProcessorTests
     public void ChangeFontSwapsTheFontLetter()
     {
         Assert.Contains("^ABN,30,30^FDHello World", Process(Label, Rule(Actions.CHANGE_FONT, "Hello", "B")));
+        // Text with no font command before it keeps the printer's font.
+        Assert.Equal(LabelSize + "^FO1,1^FDHello^FS^XZ", Process("^XA^FO1,1^FDHello^FS^XZ", Rule(Actions.CHANGE_FONT, "Hello", "B")));
     }
 
     [Fact]
@@ -185,5 +198,9 @@ public class EnhancementProcessorTests
         Assert.Equal("^XA^FO0,0^IMR:GFAIMG0.GRF^FS^FS^XZ", Encoding.ASCII.GetString(EnhancementProcessor.FixGFAImageCommands(Encoding.ASCII.GetBytes("^XA^FO0,0^GFA,100,100,10,:Z64:eJz7:1A2B^FS^XZ"))));
         const string plain = "^XA^FO0,0^GFA,4,4,2,FFFF^FS^XZ";
         Assert.Equal(plain, Encoding.ASCII.GetString(EnhancementProcessor.FixGFAImageCommands(Encoding.ASCII.GetBytes(plain))));
+        // A graphic that the printer does not take stays in the label.
+        Configuration.Instance.SelectedPrinter = "NoSuchPrinter";
+        const string z64 = "^XA^FO0,0^GFA,100,100,10,:Z64:eJz7:1A2B^FS^XZ";
+        Assert.Equal(z64, Encoding.ASCII.GetString(EnhancementProcessor.FixGFAImageCommands(Encoding.ASCII.GetBytes(z64))));
     }
 }

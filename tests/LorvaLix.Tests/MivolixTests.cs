@@ -72,6 +72,25 @@ public class MivolixTests : IDisposable
         }
         listener.Stop();
         Assert.False(connection.Send(new byte[1]));
+
+        // A printer that drops the connection makes Send fail, not throw.
+        listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        connection = Load("<Connection Type=\"Ethernet\" IP=\"127.0.0.1\" Port=\"" + ((IPEndPoint)listener.LocalEndpoint).Port + "\"/>");
+        Assert.True(connection.Connect());
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+            peer.Client.LingerState = new LingerOption(true, 0);
+        }
+        listener.Stop();
+        Thread.Sleep(200);
+        bool sent = true;
+        for (int i = 0; i < 5 && sent; i++)
+        {
+            sent = connection.Send(new byte[1024]);
+        }
+        Assert.False(sent);
+        Assert.True(connection.Disconnect());
     }
 
     [Fact]
@@ -90,6 +109,7 @@ public class MivolixTests : IDisposable
         Assert.True(connection.Connect());
         Assert.True(connection.Send(Encoding.ASCII.GetBytes("^XA^FDapd^FS^XZ")));
         Assert.Equal(new[] { "^XA^FDapd^FS^XZ" }, PrinterDocuments());
+        Assert.False(Load("<Connection Type=\"APD\" PrinterName=\"NoSuchPrinter\"/>").Send(new byte[1]));
     }
 
     [Fact]

@@ -5,6 +5,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -105,6 +108,12 @@ public class ServiceTests : IClassFixture<ServiceHost>
         m_service.Start();
         Assert.Contains("\"GroupName\":\"Christmas\"", ServiceHost.Command("getconfig"));
         Assert.StartsWith("error:", ServiceHost.Command("setconfig", "not json"));
+
+        // A groups file holding null leaves the service with no groups, not with a broken list.
+        m_service.Stop();
+        File.WriteAllText(Tools.FullFilename("Configuration.json"), "null");
+        m_service.Start();
+        Assert.Equal("[]", ServiceHost.Command("getconfig"));
     }
 
     [Fact]
@@ -154,6 +163,22 @@ public class ServiceTests : IClassFixture<ServiceHost>
     {
         ServiceHost.Command("getservice");
         Assert.Contains("Command getservice from 127.0.0.1", Mivolix.Logging.LogFile.Retrieve());
+    }
+
+    [Fact]
+    public void S8_CommandFromAnotherMachineIsRefused()
+    {
+        // This machine's own network address stands for another machine on the network.
+        IPAddress address = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+            .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+        if (address == null)
+        {
+            return;
+        }
+        Mivolix.TCP.MyTcpClient client = new Mivolix.TCP.MyTcpClient(address.ToString(), 9100);
+        Assert.True(client.SendData(Tools.PackCommand("getconfig", "")));
+        Assert.Equal("error: Command 'getconfig' refused from " + address, Encoding.UTF8.GetString(client.ReadData()));
+        client.Close();
     }
 
     [Fact]

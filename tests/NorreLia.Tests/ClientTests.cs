@@ -1,5 +1,6 @@
 using NorreLia;
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -232,6 +233,34 @@ public class ClientTests
             editor.Show();
             Find<TextBox>(editor, "textBoxRuleName").Text = "Logo";
             Assert.Equal("Input error: " + Resource("IMAGE_NOT_SELECTED"), Answering(() => Click(editor, "buttonOk")).Single());
+        }
+
+        // The editor's group box draws its caption with or without a border.
+        using (CustomGroupBox box = new CustomGroupBox { Text = "Caption", NoBorder = true, Size = new Size(200, 60) })
+        using (Bitmap bitmap = new Bitmap(200, 60))
+        {
+            box.DrawToBitmap(bitmap, new Rectangle(0, 0, 200, 60));
+            Assert.Contains(Enumerable.Range(0, 200 * 20).Select(p => bitmap.GetPixel(p % 200, p / 200)), c => c.A > 0 && c.GetBrightness() < 0.4);
+        }
+    }
+
+    [Fact]
+    public void C3_StripTextsWithoutAResourceEntryAreKept()
+    {
+        ToolStripMenuItem file = new ToolStripMenuItem("File");
+        file.DropDownItems.Add(new ToolStripMenuItem("Plain entry") { ToolTipText = "Plain tip" });
+        using (Form form = new Form())
+        using (MenuStrip menu = new MenuStrip())
+        using (StatusStrip status = new StatusStrip())
+        {
+            menu.Items.Add(file);
+            status.Items.Add("Ready");
+            form.Controls.Add(menu);
+            form.Controls.Add(status);
+            GUITools.LocalizeControl(form);
+            Assert.Equal("Ready", status.Items[0].Text);
+            Assert.Equal("Plain entry", file.DropDownItems[0].Text);
+            Assert.Equal("Plain tip", file.DropDownItems[0].ToolTipText);
         }
     }
 }

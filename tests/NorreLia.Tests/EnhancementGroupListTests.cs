@@ -7,6 +7,13 @@ using Xunit;
 [Collection("Client")]
 public class EnhancementGroupListTests
 {
+    private readonly ServiceHost m_service;
+
+    public EnhancementGroupListTests(ServiceHost service)
+    {
+        m_service = service;
+    }
+
     private static EnhancementGroup AddGroup(EnhancementGroupList groups, string name)
     {
         EnhancementGroup group = groups.AddNewGroup(name);
@@ -25,6 +32,9 @@ public class EnhancementGroupListTests
         Assert.True(groups.NeedsSendingToService);
         Assert.True(groups.Apply());
         Assert.False(groups.NeedsSendingToService);
+        groups.MoveItem(1, 0);
+        Assert.True(groups.NeedsSendingToService);
+        groups.MoveItem(1, 0);
 
         EnhancementGroupList retrieved = new EnhancementGroupList();
         Assert.True(retrieved.Retrieve());
@@ -32,6 +42,18 @@ public class EnhancementGroupListTests
         Assert.Equal(new[] { "First", "Second" }, new[] { retrieved[0].GroupName, retrieved[1].GroupName });
         retrieved[1].GroupName = "Renamed";
         Assert.True(retrieved.NeedsSendingToService);
+
+        // A send that fails leaves the list to be sent.
+        m_service.Stop();
+        try
+        {
+            Assert.False(groups.Apply());
+            Assert.True(groups.NeedsSendingToService);
+        }
+        finally
+        {
+            m_service.Start();
+        }
     }
 
     [Fact]

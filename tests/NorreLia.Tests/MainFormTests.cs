@@ -57,6 +57,11 @@ public class MainFormTests
 
             File.WriteAllText(fileName, "not a groups file");
             Assert.Equal(new[] { Resource("LOAD_FAILED") }, Answering(() => MenuItem(form, "toolStripMenuItemOpen").PerformClick(), dialog => PickFile(dialog, fileName)));
+            // A file holding null is refused too, and the groups shown stay usable.
+            File.WriteAllText(fileName, "null");
+            Assert.Equal(new[] { Resource("LOAD_FAILED") }, Answering(() => MenuItem(form, "toolStripMenuItemOpen").PerformClick(), dialog => PickFile(dialog, fileName)));
+            Click(form, "buttonAddGroup");
+            Assert.Contains("Saved group", Find<ListBox>(form, "listBoxGroups").Items.Cast<string>());
             Answering(form.Close, messageAnswer: DialogResult.Yes);
         }
         File.Delete(fileName);

@@ -79,17 +79,20 @@ public class CustomGroupBox : System.Windows.Forms.GroupBox
             {
                 e.Graphics.DrawRectangle(drawPen, borderRectangle);
             }
+        }
 
-            // The caption background is filled first so the border line under the text is hidden,
-            // leaving a gap in the frame.
-            if (this.Text != "")
+        // The caption background is filled first so the border line under the text is hidden,
+        // leaving a gap in the frame. The caption is drawn with or without the border.
+        if (this.Text != "")
+        {
+            // The caption starts 6 pixels in past half the border width, with 6 extra pixels
+            // of width so the text is not clipped.
+            Rectangle textRectangle = new Rectangle(6 + (this.borderWidth / 2), 0, tSize.Width + 6, tSize.Height);
+
+            using (SolidBrush backBrush = new SolidBrush(this.BackColor), foreBrush = new SolidBrush(ForeColor))
             {
-                // The caption starts 6 pixels in past half the border width, with 6 extra pixels
-                // of width so the text is not clipped.
-                Rectangle textRectangle = new Rectangle(6 + (this.borderWidth / 2), 0, tSize.Width + 6, tSize.Height);
-
-                e.Graphics.FillRectangle(new SolidBrush(this.BackColor), textRectangle);
-                e.Graphics.DrawString(this.Text, Font, new SolidBrush(ForeColor), textRectangle);
+                e.Graphics.FillRectangle(backBrush, textRectangle);
+                e.Graphics.DrawString(this.Text, Font, foreBrush, textRectangle);
             }
         }
     }
@@ -495,7 +498,13 @@ namespace Mivolix
                     if (appender is log4net.Appender.FileAppender)
                     {
                         log4net.Appender.FileAppender fileAppender = (log4net.Appender.FileAppender)appender;
-                        s = System.IO.File.ReadAllText(fileAppender.File);
+                        // The appender may hold the file open for writing, so it is shared for
+                        // reading and writing.
+                        using (System.IO.FileStream stream = new System.IO.FileStream(fileAppender.File, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                        using (System.IO.StreamReader reader = new System.IO.StreamReader(stream))
+                        {
+                            s = reader.ReadToEnd();
+                        }
                     }
                 }
                 return s;
@@ -505,6 +514,7 @@ namespace Mivolix
             public static string Retrieve()
             {
                 string s = "";
+                TCP.MyTcpClient client = null;
 
                 try
                 {
@@ -512,7 +522,7 @@ namespace Mivolix
                     // read until the service closes the connection, so the service must close
                     // after sending.
                     byte[] command = NorreLia.Tools.PackCommand("getlogfile", "");
-                    TCP.MyTcpClient client = new TCP.MyTcpClient("127.0.0.1", 9100); // 127.0.0.1 is our computer (localhost)
+                    client = new TCP.MyTcpClient("127.0.0.1", 9100); // 127.0.0.1 is our computer (localhost)
                     if (client.SendData(command) == true)
                     {
                         byte[] data = client.ReadData();
@@ -536,6 +546,13 @@ namespace Mivolix
                 {
                     WriteToLogFile("Service getlogfile exception: " + e.Message, "Error");
                     s = "Exception retrieving logfile from Service";
+                }
+                finally
+                {
+                    if (client != null)
+                    {
+                        client.Close();
+                    }
                 }
                 return s;
             }

@@ -125,6 +125,7 @@ namespace NorreLia
 			EnhancementGroup t = m_configurationGroups[oldIndex];
 			m_configurationGroups.RemoveAt(oldIndex);
 			m_configurationGroups.Insert(newIndex, t);
+			m_sentToService = false;
 
 			return 0;
 		}
@@ -226,7 +227,8 @@ namespace NorreLia
 				LogFile.WriteToLogFile("Apply to Service exception: " + ex.Message, "Error");
 			}
 
-			m_sentToService = true;
+			// Only a confirmed send leaves the list marked as sent.
+			m_sentToService = result;
 
 			return result;
 		}
@@ -244,7 +246,7 @@ namespace NorreLia
 				string json = File.ReadAllText(filePath);
 				// Deserialized groups have no change callback until SetAllDelegates runs. The
 				// flags are cleared only after that, so loading is not recorded as an edit.
-				m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(json);
+				m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(json) ?? throw new InvalidDataException("No list of groups");
 
 				SetAllDelegates();
 
@@ -377,6 +379,7 @@ namespace NorreLia
 
 		public void Insert(int index, EnhancementGroup item)
 		{
+			item.DataChangedMethod = new DataChangedDelegate(OnDataChanged);
 			m_configurationGroups.Insert(index, item);
 			m_sentToService = false;
 		}
@@ -389,6 +392,7 @@ namespace NorreLia
 
 		public void Add(EnhancementGroup item)
 		{
+			item.DataChangedMethod = new DataChangedDelegate(OnDataChanged);
 			m_configurationGroups.Add(item);
 			m_sentToService = false;
 		}

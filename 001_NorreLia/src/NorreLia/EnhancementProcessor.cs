@@ -367,7 +367,8 @@ namespace NorreLia
                                         }
                                     }
                                 }
-                                catch (Exception) { }
+                                // A partly built copy from a failed edit does not replace the label data.
+                                catch (Exception) { newData = null; }
                             }
                             break;
                         //==================================
@@ -489,7 +490,8 @@ namespace NorreLia
                                         }
                                     }
                                 }
-                                catch (Exception) { }
+                                // A partly built copy from a failed edit does not replace the label data.
+                                catch (Exception) { newData = null; }
                             }
                             break;
                         //==================================
@@ -501,9 +503,10 @@ namespace NorreLia
                                 string changeFontTo = rule.ActionParameter2.Value;
 
                                 // Scan backwards until you hit a "^A" font command, then swap character
-                                int fontCommandIndex = 0;
+                                int fontCommandIndex = -1;
                                 // The font letter is the character right after "^A". Only the
-                                // first character of the rule parameter is written there.
+                                // first character of the rule parameter is written there, and
+                                // text with no "^A" before it is left unchanged.
                                 for (int i = index; i >= 0; i--)
                                 {
                                     if (data[i] == '^' && data[i + 1] == 'A')
@@ -515,7 +518,10 @@ namespace NorreLia
 
                                 // Modify font character in the found ^A command
                                 byte[] replaceChars = Encoding.ASCII.GetBytes(changeFontTo);
-                                data[fontCommandIndex + 2] = replaceChars[0];
+                                if (fontCommandIndex > -1)
+                                {
+                                    data[fontCommandIndex + 2] = replaceChars[0];
+                                }
 
                                 // The edit is made in place, so data and newData are the same
                                 // array.
@@ -802,15 +808,13 @@ namespace NorreLia
             byte[] id = Encoding.ASCII.GetBytes("^ID");
             byte[] delim = Encoding.ASCII.GetBytes("^");
             int index = Tools.IndexOf(data, id, 0);
-            // Every "^ID" command is removed up to the next "^". The search restarts from the
-            // beginning because the array shrinks after each removal.
+            // Every "^ID" command is removed up to the next "^", or to the end of the data when it
+            // is the last command. The search restarts from the beginning because the array
+            // shrinks after each removal.
             while (index > -1)
             {
                 int nextIndex = Tools.IndexOf(data, delim, index + id.Length);
-                if (nextIndex > -1)
-                {
-                    data = Tools.RemoveRange(data, index, nextIndex);
-                }
+                data = Tools.RemoveRange(data, index, nextIndex > -1 ? nextIndex : data.Length);
                 index = Tools.IndexOf(data, id, 0);
             }
             return data;
@@ -849,11 +853,9 @@ namespace NorreLia
             index = Tools.IndexOf(data, clr, 0);
             while (index > -1)
             {
+                // The last command runs to the end of the data.
                 int nextIndex = Tools.IndexOf(data, delim, index + clr.Length);
-                if (nextIndex > -1)
-                {
-                    data = Tools.RemoveRange(data, index, nextIndex);
-                }
+                data = Tools.RemoveRange(data, index, nextIndex > -1 ? nextIndex : data.Length);
                 index = Tools.IndexOf(data, clr, 0);
             }
 
@@ -1078,21 +1080,23 @@ namespace NorreLia
                             case "A":
                                 {
                                     // Only ASCII type "A" with ":Z64:" data is moved to printer
-                                    // storage. All other "^GF" commands are left unchanged.
+                                    // storage. All other "^GF" commands, and those whose upload
+                                    // fails, are left unchanged.
                                     if (imageData64.StartsWith(":Z64:"))
                                     {
                                         // Store this graphic image to printer for future use
                                         string imageName = "GFAIMG" + imageCount.ToString();
                                         imageCount++;
-                                        loadImageToPrinter(imageName, bytesPerRow, expectedImageValuesLength, imageData64, printerName);
+                                        if (loadImageToPrinter(imageName, bytesPerRow, expectedImageValuesLength, imageData64, printerName))
+                                        {
+                                            // Remove offender
+                                            data = Tools.RemoveRange(data, gfIndex, nextIndex);
 
-                                        // Remove offender
-                                        data = Tools.RemoveRange(data, gfIndex, nextIndex);
-
-                                        // Insert repaired command at original location ^IMR:PNGIMGGR.GRF
-                                        string repairedCommand = "^IMR:" + imageName + ".GRF^FS";
-                                        byte[] repairedCommandBytes = Encoding.ASCII.GetBytes(repairedCommand);
-                                        data = Tools.InsertByteArray(data, repairedCommandBytes, gfIndex);
+                                            // Insert repaired command at original location ^IMR:PNGIMGGR.GRF
+                                            string repairedCommand = "^IMR:" + imageName + ".GRF^FS";
+                                            byte[] repairedCommandBytes = Encoding.ASCII.GetBytes(repairedCommand);
+                                            data = Tools.InsertByteArray(data, repairedCommandBytes, gfIndex);
+                                        }
                                     }
                                     break;
                                 }
@@ -1120,7 +1124,7 @@ namespace NorreLia
                     Mivolix.Connection.AConnection connection = Mivolix.Connection.ConnectionAPD.Create(printerName);
                     if (connection.Connect())
                     {
-                        connection.Send(zplCommand);
+                        result = connection.Send(zplCommand);
                         // Pauses 200 ms after sending so the printer can take in the data before
                         // the connection closes.
                         System.Threading.Thread.Sleep(200); // wait to avoid "Receiver overrun"
@@ -1131,7 +1135,8 @@ namespace NorreLia
             }
             catch (Exception)
             {
-                // Any failure while building or sending returns false instead of throwing.
+                // Any failure while building or sending returns false instead of throwing. A send
+                // that the printer refuses returns false too.
                 result = false;
             }
 

@@ -443,17 +443,19 @@ namespace NorreLia
 
                 ImageSize = new Size(img1.Width, img1.Height);
                 img1.Save(tempFile, ImageFormat.Png);
+                img1.Dispose();
+                img.Dispose();
 
                 string imageB64 = Convert.ToBase64String(File.ReadAllBytes(tempFile));
                 ImageDataB64 = imageB64;
-                // Not reached when an exception is thrown, so the temp file is left behind on
-                // failure.
                 File.Delete(tempFile);
             }
             catch
             {
                 ImageDataB64 = "";
                 ret = -1;
+                // The temp file is removed on failure too.
+                File.Delete(tempFile);
 
             }
             return ret;
@@ -469,6 +471,7 @@ namespace NorreLia
             {
                 Image img = Image.FromFile(fileName);
                 AlternateImageSize = new Size(img.Width, img.Height);
+                img.Dispose();
                 AlternateImageName = Path.GetFileName(fileName);
                 string imageB64 = Convert.ToBase64String(File.ReadAllBytes(fileName));
                 AlternateImageDataB64 = imageB64;

@@ -583,6 +583,7 @@ namespace NorreLia
                         dataGridViewTriggerParameters.CommitEdit(DataGridViewDataErrorContexts.Commit);
                         dataGridViewTriggerParameters.Refresh();
                     }
+                    dlg.Dispose();
                     break;
                 default:
                     break;

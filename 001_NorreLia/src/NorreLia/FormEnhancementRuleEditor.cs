@@ -107,11 +107,11 @@ namespace NorreLia
                         if (rule.ImageDataB64 != "")
                         {
                             byte[] bitmapData = Convert.FromBase64String(rule.ImageDataB64);
-                            using (MemoryStream stream = new MemoryStream(bitmapData))
-                            {
-                                Image imageToInsert = new Bitmap(stream);
-                                pictureBoxActionImage.Image = imageToInsert;
-                            }
+                            // The bitmap reads its stream for as long as it lives, so the stream
+                            // stays open.
+                            MemoryStream stream = new MemoryStream(bitmapData);
+                            Image imageToInsert = new Bitmap(stream);
+                            pictureBoxActionImage.Image = imageToInsert;
                         }
                         else
                         {
@@ -322,6 +322,7 @@ namespace NorreLia
                     m_Rule.ActionParameter2.Type = ParameterTypes.FILENAME;
                     m_Rule.ActionParameter2.Value = dlg.FileName;
                     m_Rule.LoadImage(dlg.FileName);
+                    RefreshDetails();
                 }
             }
         }
@@ -458,14 +459,14 @@ namespace NorreLia
                 {
                     byte[] bitmapData = Convert.FromBase64String(m_Rule.ImageDataB64);
 
-                    using (MemoryStream stream = new MemoryStream(bitmapData))
-                    {
-                        Image imageToInsert = new Bitmap(stream);
-                        pictureBoxActionImage.Image = imageToInsert;
-                        // Shows the decoded size. For example, a 640 by 200 image reads "640 x 200
-                        // pixels".
-                        this.label1.Text = imageToInsert.Width + " x " + imageToInsert.Height + " pixels";
-                    }
+                    // The bitmap reads its stream for as long as it lives, so the stream stays
+                    // open.
+                    MemoryStream stream = new MemoryStream(bitmapData);
+                    Image imageToInsert = new Bitmap(stream);
+                    pictureBoxActionImage.Image = imageToInsert;
+                    // Shows the decoded size. For example, a 640 by 200 image reads "640 x 200
+                    // pixels".
+                    this.label1.Text = imageToInsert.Width + " x " + imageToInsert.Height + " pixels";
                 }
                 else
                 {
@@ -482,9 +483,8 @@ namespace NorreLia
 
         private void textBoxParameter1_Enter(object sender, EventArgs e)
         {
-            // The reset only fires when the text equals this exact literal. It therefore matches
-            // the CLICK_HERE_TO_ENTER_TEXT placeholder only when that resource reads the same.
-            if (textBoxParameter1.Text == "Click here to enter text")
+            // The reset only fires when the text is the CLICK_HERE_TO_ENTER_TEXT placeholder.
+            if (textBoxParameter1.Text == global::NorreLia.Properties.Resources.ResourceManager.GetString("CLICK_HERE_TO_ENTER_TEXT"))
             {
                 textBoxParameter1.Text = "";
                 textBoxParameter1.Focus();
@@ -507,6 +507,7 @@ namespace NorreLia
                 m_Rule.LoadImage(fileToLoad);
                 this.textBoxImageFileName.Text = m_Rule.ImageName;
             }
+            dlg.Dispose();
             // Runs even when the library dialog is cancelled, so the preview always matches the
             // rule's current image data.
             RefreshDetails();

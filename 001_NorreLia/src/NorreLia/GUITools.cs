@@ -38,10 +38,9 @@ namespace NorreLia
                 var toStrip = (ToolStrip)control;
                 for (int i = 0; i < toStrip.Items.Count; i++)
                 {
-                    // Unlike the other lookups, a text with no resource entry is replaced by null
-                    // here, blanking the item.
+                    // As in the other lookups, a text with no resource entry is kept.
                     if (toStrip.Items[i].Name != "toolStripStatusLabelDataReceived")
-                        toStrip.Items[i].Text = Resources.ResourceManager.GetString(toStrip.Items[i].Text);
+                        toStrip.Items[i].Text = Resources.ResourceManager.GetString(toStrip.Items[i].Text) ?? toStrip.Items[i].Text;
                 }
             }
 
@@ -55,11 +54,11 @@ namespace NorreLia
                         var item = menStrip.Items[q] as ToolStripMenuItem;
                         for (int i = 0; i < item.DropDownItems.Count; i++)
                         {
-                            item.DropDownItems[i].Text = Resources.ResourceManager.GetString(item.DropDownItems[i].Text);
+                            item.DropDownItems[i].Text = Resources.ResourceManager.GetString(item.DropDownItems[i].Text) ?? item.DropDownItems[i].Text;
                             // Tooltips are translated only when set, since a null key cannot be
-                            // looked up.
+                            // looked up. Texts and tooltips with no resource entry are kept.
                             if (item.DropDownItems[i].ToolTipText != null)
-                                item.DropDownItems[i].ToolTipText = Resources.ResourceManager.GetString(item.DropDownItems[i].ToolTipText);
+                                item.DropDownItems[i].ToolTipText = Resources.ResourceManager.GetString(item.DropDownItems[i].ToolTipText) ?? item.DropDownItems[i].ToolTipText;
                         }
                     }
                 }

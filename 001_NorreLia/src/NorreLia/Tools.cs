@@ -116,8 +116,8 @@ namespace NorreLia
             string pattern = @"(.*?" + Regex.Escape(delimiter) + ")";
             var matchList = new List<string>();
 
-            // Split the string and keep the delimiter
-            var matches = Regex.Matches(input, pattern);
+            // Split the string and keep the delimiter; a piece may span line breaks
+            var matches = Regex.Matches(input, pattern, RegexOptions.Singleline);
             foreach (Match match in matches)
             {
                 matchList.Add(match.Value);
@@ -1167,10 +1167,9 @@ namespace NorreLia
 
         public static Image LoadImageFromBytes(byte[] imageData)
         {
-            using (var ms = new MemoryStream(imageData))
-            {
-                return Image.FromStream(ms);
-            }
+            // The image reads its stream for as long as it lives, so the stream stays open.
+            var ms = new MemoryStream(imageData);
+            return Image.FromStream(ms);
         }
 
         public static byte[] GetImageData(Image image, ImageFormat format)

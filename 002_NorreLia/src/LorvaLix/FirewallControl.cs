@@ -32,6 +32,11 @@ namespace LorvaLix {
                 firewallRule.Description = description;
                 firewallRule.Enabled = true;
                 firewallRule.InterfaceTypes = "All";
+                if (port != 0) {
+                    // The protocol (6, TCP) must be set before the port.
+                    firewallRule.Protocol = 6;
+                    firewallRule.LocalPorts = port.ToString();
+                }
                 firewallRule.Name = name;
 
                 fwPolicy2.Rules.Add(firewallRule);

@@ -221,12 +221,13 @@ namespace LorvaLix
                 ++endPos;
             }
 
-            // resize buffer
+            // resize buffer; bytes before the command, such as print data, stay in it
             int remainingBytes = buffer.Length - endPos;
-            if (remainingBytes > 0)
+            if (startPos + remainingBytes > 0)
             {
-                byte[] newBuffer = new byte[remainingBytes];
-                Array.Copy(buffer, endPos, newBuffer, 0, remainingBytes);
+                byte[] newBuffer = new byte[startPos + remainingBytes];
+                Array.Copy(buffer, 0, newBuffer, 0, startPos);
+                Array.Copy(buffer, endPos, newBuffer, startPos, remainingBytes);
                 buffer = newBuffer;
             }
             else
@@ -250,13 +251,14 @@ namespace LorvaLix
             int dataStartPos = Tools.IndexOf(commandData, new byte[] { 0x3a }, delimiterServiceCommandStart.Length);
             if (dataStartPos < 0)
             {
-                dataStartPos = commandData.Length - delimiterServiceCommandEnd.Length - 1;
+                // no colon: the command runs up to the footer and has no payload
+                dataStartPos = commandData.Length - delimiterServiceCommandEnd.Length;
 
             }
 
             string command = Encoding.UTF8.GetString(commandData, delimiterServiceCommandStart.Length, dataStartPos - delimiterServiceCommandStart.Length);
-            byte[] payload = new byte[commandData.Length - delimiterServiceCommandEnd.Length - dataStartPos - 1];
-            Array.Copy(commandData, dataStartPos + 1, payload, 0, commandData.Length - delimiterServiceCommandEnd.Length - dataStartPos - 1);
+            byte[] payload = new byte[Math.Max(0, commandData.Length - delimiterServiceCommandEnd.Length - dataStartPos - 1)];
+            Array.Copy(commandData, dataStartPos + 1, payload, 0, payload.Length);
             string payloadString = Encoding.UTF8.GetString(payload);
 
             bool isLicenseCommand = command.ToLower().Contains("license");
@@ -267,6 +269,13 @@ namespace LorvaLix
             else
             {
                 LogFile.WriteToLogFile($"Command {command} from {sourceIP}", Info: "Info");
+            }
+            // Settings, groups, licence and log are served only to this machine, where the client
+            // runs; print jobs may still come from anywhere.
+            if (!System.Net.IPAddress.IsLoopback(System.Net.IPAddress.Parse(sourceIP)))
+            {
+                response = Encoding.UTF8.GetBytes("error: Command '" + command + "' refused from " + sourceIP);
+                return true;
             }
             switch (command.ToLower())
             {

@@ -152,6 +152,7 @@ namespace NorreLia
 
             // insert it at the new position
             m_configurationGroups.Insert(newIndex, item);
+            m_sentToService = false;
 
             return 0;
         }
@@ -163,7 +164,7 @@ namespace NorreLia
                     // The whole list is replaced. Delegates are only restored later by
                     // ResetCountLimits, which sets the group delegate and, through it, the
                     // children's.
-                    m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(Encoding.UTF8.GetString(configuration));
+                    m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(Encoding.UTF8.GetString(configuration)) ?? throw new InvalidDataException("No list of groups");
                     // The save runs before the counters are reset. If it throws, the new list is
                     // still kept in memory.
                     Save(Tools.FullFilename("Configuration.json"));
@@ -199,15 +200,15 @@ namespace NorreLia
                 string jsonFileContents = File.ReadAllText(filePath);
                 // Deserialized objects have no delegates and no collection handlers, so delegates
                 // are set before the flags are reset.
-                m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(jsonFileContents);
+                m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(jsonFileContents) ?? throw new InvalidDataException("No list of groups");
                 SetAllDelegates();
                 ResetChangedFlag();
                 ResetCountLimits();
             }
             catch(Exception)
             {
-                // Any failure, such as a missing file or invalid JSON, returns -1. If the read
-                // failed, the previous groups are kept.
+                // Any failure, such as a missing file, invalid JSON or an empty or null list,
+                // returns -1. If the read failed, the previous groups are kept.
                 rv = -1;
             }
             // The list is always marked as needing to be sent again, even after a failed load.

@@ -11,7 +11,11 @@ namespace Mivolix.Connection
     class ConnectionAPD : AConnection
     {
         public string PrinterName { get; set; }
-        
+
+        public ConnectionAPD()
+        {
+            this.Type = ConnectionTypes.APD;
+        }
 
         public override bool Connect()
         {
@@ -24,13 +28,12 @@ namespace Mivolix.Connection
             {
                 int dwCount = Convert.ToInt32(bytes.Length);
                 // The managed bytes are copied to unmanaged memory because the spooler call takes
-                // a raw pointer. The spooler result is ignored, so true means only that no
-                // exception occurred.
+                // a raw pointer. The spooler's result is returned.
                 IntPtr pUnmanagedBytes = Marshal.AllocCoTaskMem(dwCount); ;
                 Marshal.Copy(bytes, 0, pUnmanagedBytes, dwCount);
-                RawPrinterHelper.SendBytesToPrinter(PrinterName, pUnmanagedBytes, dwCount);
+                bool sent = RawPrinterHelper.SendBytesToPrinter(PrinterName, pUnmanagedBytes, dwCount);
                 Marshal.FreeCoTaskMem(pUnmanagedBytes);
-                return true;
+                return sent;
             }
             catch (Exception)
             {

@@ -65,6 +65,10 @@ namespace Mivolix.Connection
                 // that is still alive is reused as is.
                 if (this.Socket == null || this.Socket.Connected == false)
                 {
+                    if (this.Socket != null)
+                    {
+                        this.Socket.Close();
+                    }
                     this.Socket = new TcpClient();
                     this.Socket.SendTimeout = 15000; // 15 seconds to send
                     // Connect has no timeout set here, so an unreachable host blocks for the
@@ -89,8 +93,15 @@ namespace Mivolix.Connection
             {
                 // The stream is fetched fresh on each send and kept so that Disconnect can flush
                 // and close it.
-                this.SocketStream = this.Socket.GetStream();
-                this.SocketStream.Write(bytes, 0, bytes.Length);
+                try
+                {
+                    this.SocketStream = this.Socket.GetStream();
+                    this.SocketStream.Write(bytes, 0, bytes.Length);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
 
                 return true;
             }

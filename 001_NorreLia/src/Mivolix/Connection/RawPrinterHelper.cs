@@ -161,9 +161,8 @@ namespace Mivolix.Connection
                 // Don't forget to close the printer.
                 ClosePrinter(hPrinter);
             }
-            // The buffer came from AllocCoTaskMem, and this call frees that same block after
-            // zeroing it.
-            System.Runtime.InteropServices.Marshal.ZeroFreeCoTaskMemAnsi(pJobStorage);
+            // The buffer came from AllocCoTaskMem, and this call frees that same block.
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pJobStorage);
         }
         #endregion
 
