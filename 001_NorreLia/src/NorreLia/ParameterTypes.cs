@@ -16,14 +16,4 @@ namespace NorreLia {
         POSITION,
         FONT
     }
-
-    /// <summary>
-    /// N_A is value 0, the default for an unset position.
-    /// </summary>
-    public enum Positions {
-        N_A,
-        TOP,
-        BOTTOM,
-        BACKGROUND
-    }
 }
