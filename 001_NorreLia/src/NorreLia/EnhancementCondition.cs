@@ -173,15 +173,15 @@ namespace NorreLia
         /// </summary>
         public bool CheckCountLimitAndDecrement()
         {
-            bool limitReached = false;
+            bool withinLimit = false;
 
             if (m_CountLimit > 0)
             {
-                limitReached = true;
+                withinLimit = true;
                 m_CountLimit -= 1;
             }
 
-            return limitReached;
+            return withinLimit;
         }
 
         /// <summary>

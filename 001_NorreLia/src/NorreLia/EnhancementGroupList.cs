@@ -28,9 +28,9 @@ namespace NorreLia
 			get
 			{
 				bool isChanged = false;
-				foreach (EnhancementGroup qualitySetting in m_configurationGroups)
+				foreach (EnhancementGroup group in m_configurationGroups)
 				{
-					if (qualitySetting.IsChanged)
+					if (group.IsChanged)
 					{
 						isChanged = true;
 					}
@@ -138,23 +138,23 @@ namespace NorreLia
 			try
 			{
 				byte[] packetCmd = Tools.PackCommand("getconfig", "");
-				MyTcpClient asyncTask = new MyTcpClient("127.0.0.1", Configuration.Instance.ListeningPortNumber);
+				MyTcpClient client = new MyTcpClient("127.0.0.1", Configuration.Instance.ListeningPortNumber);
 
-				if (asyncTask.SendData(packetCmd))
+				if (client.SendData(packetCmd))
 				{
-					byte[] packetResponse = asyncTask.ReadData();
+					byte[] packetResponse = client.ReadData();
 					if (packetResponse != null)
 					{
-						string resultEvent = Encoding.UTF8.GetString(packetResponse);
+						string reply = Encoding.UTF8.GetString(packetResponse);
 						// Only a reply wrapped in square brackets is treated as a JSON array of
 						// groups. Any other text is taken to be an error message from the service
 						// and logged.
-						if (resultEvent.StartsWith("[") && resultEvent.EndsWith("]"))
+						if (reply.StartsWith("[") && reply.EndsWith("]"))
 						{
 							// The service reply replaces the whole list, so delegates must be
 							// rewired before anything else touches the new groups; otherwise later
 							// edits would not clear the sent flag.
-							m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(resultEvent);
+							m_configurationGroups = JsonConvert.DeserializeObject<List<EnhancementGroup>>(reply);
 							SetAllDelegates();
 							ResetChangedFlag();
 							m_sentToService = true;
@@ -162,7 +162,7 @@ namespace NorreLia
 						}
 						else
 						{
-							LogFile.WriteToLogFile("Service getconfig error: " + resultEvent, "Error");
+							LogFile.WriteToLogFile("Service getconfig error: " + reply, "Error");
 						}
 					}
 					else
@@ -191,24 +191,24 @@ namespace NorreLia
 			{
 
 				byte[] packetCmd = Tools.PackCommand("setconfig", GetJson());
-				MyTcpClient asyncTask = new MyTcpClient("127.0.0.1", Configuration.Instance.ListeningPortNumber);
+				MyTcpClient client = new MyTcpClient("127.0.0.1", Configuration.Instance.ListeningPortNumber);
 
-				if (asyncTask.SendData(packetCmd))
+				if (client.SendData(packetCmd))
 				{
-					byte[] packetResponse = asyncTask.ReadData();
+					byte[] packetResponse = client.ReadData();
 					if (packetResponse != null)
 					{
-						string resultEvent = Encoding.UTF8.GetString(packetResponse);
+						string reply = Encoding.UTF8.GetString(packetResponse);
 						// The service confirms a configuration with the exact text "success". Any
 						// other reply counts as a failure and is logged.
-						if (resultEvent.Equals("success"))
+						if (reply.Equals("success"))
 						{
 							m_sentToService = true;
 							result = true;
 						}
 						else
 						{
-							LogFile.WriteToLogFile("Apply to Service error: " + resultEvent, "Error");
+							LogFile.WriteToLogFile("Apply to Service error: " + reply, "Error");
 						}
 
 					}

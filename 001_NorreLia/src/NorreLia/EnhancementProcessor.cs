@@ -1061,20 +1061,20 @@ namespace NorreLia
                     byte[] res = Tools.GetRange(data, gfIndex, nextIndex);
                     string[] subfields = Encoding.UTF8.GetString(res).Substring(3).Split(',');
 
-                    // Command format "Type,data size,bytes per row,series of values forming image line by line"
+                    // Command format "Type,binary byte count,graphic data size,bytes per row,series of values forming image line by line"
+                    int binaryByteCount = 0;
                     int graphicDataSize = 0;
                     int bytesPerRow = 0;
-                    int expectedImageValuesLength = 0;
                     // Ensure that there are at least 5 subfields
                     if (subfields.Length >= 5)
                     {
-                        string ImageType = subfields[0]; // Can be "A" = ASCII Hex, "B" = Binary, "C" = compressed ASCII Hex
-                        Int32.TryParse(subfields[1], out graphicDataSize);
-                        Int32.TryParse(subfields[2], out bytesPerRow);
-                        Int32.TryParse(subfields[3], out expectedImageValuesLength);
+                        string imageType = subfields[0]; // Can be "A" = ASCII Hex, "B" = Binary, "C" = compressed ASCII Hex
+                        Int32.TryParse(subfields[1], out binaryByteCount);
+                        Int32.TryParse(subfields[2], out graphicDataSize);
+                        Int32.TryParse(subfields[3], out bytesPerRow);
                         string imageData64 = subfields[4];
 
-                        switch (ImageType)
+                        switch (imageType)
                         {
                             // Fix only ASCII Hex format
                             case "A":
@@ -1087,7 +1087,7 @@ namespace NorreLia
                                         // Store this graphic image to printer for future use
                                         string imageName = "GFAIMG" + imageCount.ToString();
                                         imageCount++;
-                                        if (loadImageToPrinter(imageName, bytesPerRow, expectedImageValuesLength, imageData64, printerName))
+                                        if (loadImageToPrinter(imageName, graphicDataSize, bytesPerRow, imageData64, printerName))
                                         {
                                             // Remove offender
                                             data = Tools.RemoveRange(data, gfIndex, nextIndex);

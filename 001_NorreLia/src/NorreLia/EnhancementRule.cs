@@ -439,11 +439,11 @@ namespace NorreLia
                 // than the label are enlarged.
                 double scaleFactor = ((double)Configuration.Instance.PrinterResolution * Configuration.Instance.LabelWidth - borderPixelsWidth) / (double)img.Width;
 
-                Image img1 = Tools.ScaleImage(img, scaleFactor);
+                Image scaledImage = Tools.ScaleImage(img, scaleFactor);
 
-                ImageSize = new Size(img1.Width, img1.Height);
-                img1.Save(tempFile, ImageFormat.Png);
-                img1.Dispose();
+                ImageSize = new Size(scaledImage.Width, scaledImage.Height);
+                scaledImage.Save(tempFile, ImageFormat.Png);
+                scaledImage.Dispose();
                 img.Dispose();
 
                 string imageB64 = Convert.ToBase64String(File.ReadAllBytes(tempFile));

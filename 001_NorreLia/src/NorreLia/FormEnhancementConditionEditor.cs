@@ -425,9 +425,9 @@ namespace NorreLia
                                     DataGridViewCheckBoxCell cell = new DataGridViewCheckBoxCell();
                                     cell.Value = false;
 
-                                    foreach (string s1 in m_Condition.TriggerParameter1.Value.Split(','))
+                                    foreach (string entry in m_Condition.TriggerParameter1.Value.Split(','))
                                     {
-                                        if (s1.ToUpper() == day.Item1.ToUpper() || s1.ToUpper() == day.Item2.ToUpper())
+                                        if (entry.ToUpper() == day.Item1.ToUpper() || entry.ToUpper() == day.Item2.ToUpper())
                                         {
                                             cell.Value = true;
                                         }
@@ -446,9 +446,9 @@ namespace NorreLia
                                     DataGridViewCheckBoxCell cell = new DataGridViewCheckBoxCell();
                                     cell.Value = false;
 
-                                    foreach (string s1 in m_Condition.TriggerParameter1.Value.Split(','))
+                                    foreach (string entry in m_Condition.TriggerParameter1.Value.Split(','))
                                     {
-                                        if (s1.ToUpper() == month.Item1.ToUpper() || s1.ToUpper() == month.Item2.ToUpper())
+                                        if (entry.ToUpper() == month.Item1.ToUpper() || entry.ToUpper() == month.Item2.ToUpper())
                                         {
                                             cell.Value = true;
                                         }
@@ -469,9 +469,9 @@ namespace NorreLia
                                     DataGridViewCheckBoxCell cell = new DataGridViewCheckBoxCell();
                                     cell.Value = false;
 
-                                    foreach (string s1 in m_Condition.TriggerParameter1.Value.Split(','))
+                                    foreach (string entry in m_Condition.TriggerParameter1.Value.Split(','))
                                     {
-                                        if (s1.ToUpper() == state.Item1.ToUpper() || s1.ToUpper() == state.Item2.ToUpper())
+                                        if (entry.ToUpper() == state.Item1.ToUpper() || entry.ToUpper() == state.Item2.ToUpper())
                                         {
                                             cell.Value = true;
                                         }
@@ -481,8 +481,8 @@ namespace NorreLia
                                 }
                                 break;
                             case ParameterTypes.YESNO:
-                                DataGridViewRow yesNordw = new DataGridViewRow();
-                                yesNordw.Cells.Add(new DataGridViewTextBoxCell() { Value = value });
+                                DataGridViewRow rowYesNo = new DataGridViewRow();
+                                rowYesNo.Cells.Add(new DataGridViewTextBoxCell() { Value = value });
                                 DataGridViewCheckBoxCell checkBoxCell = new DataGridViewCheckBoxCell();
                                 // This matches bool.ToString output, the same text Ok compares
                                 // checkbox values against.
@@ -494,8 +494,8 @@ namespace NorreLia
                                 {
                                     checkBoxCell.Value = false;
                                 }
-                                yesNordw.Cells.Add(checkBoxCell);
-                                dataGridViewTriggerParameters.Rows.Add(yesNordw);
+                                rowYesNo.Cells.Add(checkBoxCell);
+                                dataGridViewTriggerParameters.Rows.Add(rowYesNo);
                                 break;
                             case ParameterTypes.TEXT:
                                 DataGridViewRow rowText = new DataGridViewRow();
