@@ -17,41 +17,38 @@ namespace NorreLia
             if (localized != null)
                 control.Text = localized;
 
-            if (control is ComboBox)
+            if (control is ComboBox comboBox)
             {
-                var contObj = (ComboBox)control;
-                for (int i = 0; i < contObj.Items.Count; i++)
+                for (int i = 0; i < comboBox.Items.Count; i++)
                 {
                     // Only plain string items are looked up; bound objects keep their own display
                     // text.
-                    if (contObj.Items[i] is string)
+                    if (comboBox.Items[i] is string)
                     {
-                        localized = Resources.ResourceManager.GetString(contObj.Items[i].ToString());
+                        localized = Resources.ResourceManager.GetString(comboBox.Items[i].ToString());
                         if (localized != null)
-                            contObj.Items[i] = localized;
+                            comboBox.Items[i] = localized;
                     }
                 }
             }
 
-            if (control is ToolStrip)
+            if (control is ToolStrip toolStrip)
             {
-                var toStrip = (ToolStrip)control;
-                for (int i = 0; i < toStrip.Items.Count; i++)
+                for (int i = 0; i < toolStrip.Items.Count; i++)
                 {
                     // As in the other lookups, a text with no resource entry is kept.
-                    if (toStrip.Items[i].Name != "toolStripStatusLabelDataReceived")
-                        toStrip.Items[i].Text = Resources.ResourceManager.GetString(toStrip.Items[i].Text) ?? toStrip.Items[i].Text;
+                    if (toolStrip.Items[i].Name != "toolStripStatusLabelDataReceived")
+                        toolStrip.Items[i].Text = Resources.ResourceManager.GetString(toolStrip.Items[i].Text) ?? toolStrip.Items[i].Text;
                 }
             }
 
-            if (control is MenuStrip)
+            if (control is MenuStrip menuStrip)
             {
-                var menStrip = (MenuStrip)control;
-                for (int q = 0; q < menStrip.Items.Count; q++)
+                for (int q = 0; q < menuStrip.Items.Count; q++)
                 {
-                    if (menStrip.Items[q] is ToolStripMenuItem)
+                    if (menuStrip.Items[q] is ToolStripMenuItem)
                     {
-                        var item = menStrip.Items[q] as ToolStripMenuItem;
+                        var item = menuStrip.Items[q] as ToolStripMenuItem;
                         for (int i = 0; i < item.DropDownItems.Count; i++)
                         {
                             item.DropDownItems[i].Text = Resources.ResourceManager.GetString(item.DropDownItems[i].Text) ?? item.DropDownItems[i].Text;
