@@ -144,7 +144,6 @@ namespace NorreLia
 
                                 string searchPattern = rule.ActionParameter1.Value;
                                 matchingImageCommands = new List<CustomMatch>();
-                                matchingImageCommands.Clear();
 
                                 for (int i = 0; i < splitter.Length; i++)
                                 {
@@ -923,7 +922,7 @@ namespace NorreLia
             int foIndex = -1;
             // Source-to-target ratio. 300 to 600 dpi gives 2, so "^FO100,50" becomes "^FO200,100".
             // Products are truncated toward zero.
-            double scale = (double)targetDPI / (double)dataDPI;
+            double scale = (double)targetDPI / dataDPI;
             byte[] foStr = Encoding.ASCII.GetBytes("^FO");
             byte[] delim1 = Encoding.ASCII.GetBytes("^");
 

@@ -437,7 +437,7 @@ namespace NorreLia
                 int borderPixelsWidth = (int)(Configuration.Instance.PrinterResolution * 0.05);
                 // The scale factor is target pixels divided by source width, so images narrower
                 // than the label are enlarged.
-                double scaleFactor = ((double)Configuration.Instance.PrinterResolution * Configuration.Instance.LabelWidth - borderPixelsWidth) / (double)img.Width;
+                double scaleFactor = (Configuration.Instance.PrinterResolution * Configuration.Instance.LabelWidth - borderPixelsWidth) / img.Width;
 
                 Image scaledImage = Tools.ScaleImage(img, scaleFactor);
 
@@ -446,8 +446,7 @@ namespace NorreLia
                 scaledImage.Dispose();
                 img.Dispose();
 
-                string imageB64 = Convert.ToBase64String(File.ReadAllBytes(tempFile));
-                ImageDataB64 = imageB64;
+                ImageDataB64 = Convert.ToBase64String(File.ReadAllBytes(tempFile));
                 File.Delete(tempFile);
             }
             catch
@@ -473,8 +472,7 @@ namespace NorreLia
                 AlternateImageSize = new Size(img.Width, img.Height);
                 img.Dispose();
                 AlternateImageName = Path.GetFileName(fileName);
-                string imageB64 = Convert.ToBase64String(File.ReadAllBytes(fileName));
-                AlternateImageDataB64 = imageB64;
+                AlternateImageDataB64 = Convert.ToBase64String(File.ReadAllBytes(fileName));
             }
             catch
             {

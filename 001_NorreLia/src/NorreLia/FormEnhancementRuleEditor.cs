@@ -110,8 +110,7 @@ namespace NorreLia
                             // The bitmap reads its stream for as long as it lives, so the stream
                             // stays open.
                             MemoryStream stream = new MemoryStream(bitmapData);
-                            Image imageToInsert = new Bitmap(stream);
-                            pictureBoxActionImage.Image = imageToInsert;
+                            pictureBoxActionImage.Image = new Bitmap(stream);
                         }
                         else
                         {

@@ -424,7 +424,7 @@ namespace NorreLia
                 // instead. That gives one field per entry, as with multi-line data.
                 if (lines.Length == 1)
                 {
-                    lines = zpl.Split(new[] { "^FS" }, StringSplitOptions.RemoveEmptyEntries); ;
+                    lines = zpl.Split(new[] { "^FS" }, StringSplitOptions.RemoveEmptyEntries);
                 }
 
                 // Find and set coordinates of first "TO" line
@@ -1050,9 +1050,9 @@ namespace NorreLia
             bool foundDriver = false;
 
             // See if the Label Boost driver is already installed
-            foreach (object obj in PrinterSettings.InstalledPrinters)
+            foreach (string installedPrinter in PrinterSettings.InstalledPrinters)
             {
-                if ((string)obj == driverName)
+                if (installedPrinter == driverName)
                 {
                     foundDriver = true;
                     LogFile.WriteToLogFile($"CreatePrinterDriver(): Found existing Label Boost driver: {driverName}", "Info");

@@ -412,7 +412,7 @@ namespace LorvaLix
         byte[] HandleBinaryImageData(byte[] imageData)
         {
             List<byte[]> downloadedGraphics = new List<byte[]>();
-            double scale = (double)m_AppConfig.PrinterResolution / (double)m_AppConfig.GetDataResolution();
+            double scale = (double)m_AppConfig.PrinterResolution / m_AppConfig.GetDataResolution();
 
             // SAP pre-print data block - strip out images. Loading images to printer does not work if bi level graphic is > approx 40kB
             byte[] sapHeader = Encoding.ASCII.GetBytes("~DYR");

@@ -181,8 +181,7 @@ namespace NorreLia
         {
             try
             {
-                string json = JsonConvert.SerializeObject(m_configurationGroups, Formatting.None);
-                return json;
+                return JsonConvert.SerializeObject(m_configurationGroups, Formatting.None);
             }
             catch (Exception ex)
             {

@@ -26,10 +26,10 @@ namespace Mivolix.Connection
         {
             try
             {
-                int dwCount = Convert.ToInt32(bytes.Length);
+                int dwCount = bytes.Length;
                 // The managed bytes are copied to unmanaged memory because the spooler call takes
                 // a raw pointer. The spooler's result is returned.
-                IntPtr pUnmanagedBytes = Marshal.AllocCoTaskMem(dwCount); ;
+                IntPtr pUnmanagedBytes = Marshal.AllocCoTaskMem(dwCount);
                 Marshal.Copy(bytes, 0, pUnmanagedBytes, dwCount);
                 bool sent = RawPrinterHelper.SendBytesToPrinter(PrinterName, pUnmanagedBytes, dwCount);
                 Marshal.FreeCoTaskMem(pUnmanagedBytes);

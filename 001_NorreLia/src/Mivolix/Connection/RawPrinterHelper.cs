@@ -146,7 +146,7 @@ namespace Mivolix.Connection
                     if (nJobsReturned < 1)
                         break;// no more jobs to delete
 
-                    JOB_INFO_3 ji = (JOB_INFO_3)System.Runtime.InteropServices.Marshal.PtrToStructure(pJobStorage, typeof(JOB_INFO_3));
+                    JOB_INFO_3 ji = System.Runtime.InteropServices.Marshal.PtrToStructure<JOB_INFO_3>(pJobStorage);
 
                     // Level 0 with a null job pointer means only the control command is applied.
                     if (SetJob(hPrinter, ji.JobId, 0, IntPtr.Zero, JOB_CONTROL_DELETE))

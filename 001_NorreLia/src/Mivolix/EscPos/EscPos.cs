@@ -60,10 +60,8 @@ namespace Mivolix.EscPos
             {
                 NetworkStream networkstream = m_clientSocket.GetStream();
 
-                byte[] senddata = data;
-                
                 networkstream.WriteTimeout = 5000;
-                networkstream.Write(senddata, 0, senddata.Length);
+                networkstream.Write(data, 0, data.Length);
                 networkstream.Flush();
             }
             catch (Exception e)
