@@ -1058,7 +1058,7 @@ namespace NorreLia
                 if (nextIndex > -1)
                 {
                     byte[] res = Tools.GetRange(data, gfIndex, nextIndex);
-                    string[] subfields = Encoding.UTF8.GetString(res).Substring(3).Split(',');
+                    string[] subfields = Encoding.UTF8.GetString(res).Substring(GF.Length).Split(',');
 
                     // Command format "Type,binary byte count,graphic data size,bytes per row,series of values forming image line by line"
                     int binaryByteCount = 0;

@@ -103,17 +103,17 @@ namespace NorreLia
                 // this line.
                 comboBoxSelectTrigger.SelectedItem = Properties.Resources.ResourceManager.GetString(condition.Trigger.ToString());
 
-                switch (comboBoxSelectTrigger.SelectedIndex)
+                switch ((Triggers)comboBoxSelectTrigger.SelectedIndex)
                 {
-                    case 0:
+                    case Triggers.ALWAYS:
                         //Always
                         break;
-                    case 1:
+                    case Triggers.BETWEEN_DATES:
                         //Certain Time Period
                         dataGridViewTriggerParameters.Rows[0].Cells[1].Value = m_Condition.TriggerParameter1.Value;
                         dataGridViewTriggerParameters.Rows[1].Cells[1].Value = m_Condition.TriggerParameter2.Value;
                         break;
-                    case 2:
+                    case Triggers.WEEKDAY:
                         //By Weekday
                         string[] days = m_Condition.TriggerParameter1.Value.Split(',');
 
@@ -122,11 +122,10 @@ namespace NorreLia
                             break;
                         }
 
-                        // The bound must equal the row count built from Tools.Weekdays in the
-                        // selection handler. A longer list leaves rows unset, and a shorter one
-                        // makes Rows[i] throw. Column 0 holds the displayed day text, which is
-                        // what Ok stores, so matching here is exact and case-sensitive.
-                        for (int i = 0; i < 7; i++)
+                        // The selection handler built one row per entry of Tools.Weekdays.
+                        // Column 0 holds the displayed day text, which is what Ok stores, so
+                        // matching here is exact and case-sensitive.
+                        for (int i = 0; i < Tools.Weekdays.Length; i++)
                         {
                             dataGridViewTriggerParameters.Rows[i].Cells[1].Value = false;
                             foreach (string s in days)
@@ -138,7 +137,7 @@ namespace NorreLia
                             }
                         }
                         break;
-                    case 3:
+                    case Triggers.MONTH:
                         //By Month
                         string[] months = m_Condition.TriggerParameter1.Value.Split(',');
 
@@ -148,7 +147,7 @@ namespace NorreLia
                         }
 
                         // The same rule as the weekday loop applies, against Tools.Months.
-                        for (int i = 0; i < 12; i++)
+                        for (int i = 0; i < Tools.Months.Length; i++)
                         {
                             dataGridViewTriggerParameters.Rows[i].Cells[1].Value = false;
                             foreach (string s in months)
@@ -160,7 +159,7 @@ namespace NorreLia
                             }
                         }
                         break;
-                    case 4:
+                    case Triggers.STATE:
                         //By State
                         string[] states = m_Condition.TriggerParameter1.Value.Split(',');
 
@@ -170,7 +169,7 @@ namespace NorreLia
                         }
 
                         // The same rule as the weekday loop applies, against Tools.USStates.
-                        for (int i = 0; i < 50; i++)
+                        for (int i = 0; i < Tools.USStates.Length; i++)
                         {
                             dataGridViewTriggerParameters.Rows[i].Cells[1].Value = false;
                             foreach (string s in states)
@@ -182,11 +181,11 @@ namespace NorreLia
                             }
                         }
                         break;
-                    case 5:
+                    case Triggers.TEXT_EXISTS:
                         //Barcode Starts with
                         dataGridViewTriggerParameters.Rows[0].Cells[1].Value = m_Condition.TriggerParameter1.Value;
                         break;
-                    case 6:
+                    case Triggers.COUNT_LIMIT:
                         //Count Limit
                         dataGridViewTriggerParameters.Rows[0].Cells[1].Value = m_Condition.TriggerParameter1.Value;
                         break;
@@ -210,13 +209,13 @@ namespace NorreLia
             m_Condition.Trigger = (Triggers)comboBoxSelectTrigger.SelectedIndex;
             m_Condition.Not = checkBoxNot.Checked;
 
-            switch (comboBoxSelectTrigger.SelectedIndex)
+            switch (m_Condition.Trigger)
             {
-                case 0:
+                case Triggers.ALWAYS:
                     //Always
                     dataOk = true;
                     break;
-                case 1:
+                case Triggers.BETWEEN_DATES:
                     //Time Period
                     if (Tools.IsValidDate(dataGridViewTriggerParameters.Rows[0].Cells[1].Value.ToString()))
                     {
@@ -254,14 +253,14 @@ namespace NorreLia
                         MessageBox.Show(Properties.Resources.ResourceManager.GetString("FIRST_ENTRY_NO_VALID_DATE"));
                     }
                     break;
-                case 2:
+                case Triggers.WEEKDAY:
                     //By Weekday
                     string days = "";
 
                     // This builds a comma list of the displayed names of checked rows. For
                     // example, with Monday and Friday checked it gives "Monday,Friday". With none
                     // checked the value is empty and Validate decides.
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < Tools.Weekdays.Length; i++)
                     {
                         // Checkbox cells are created holding a bool, and bool.ToString gives
                         // "True" or "False".
@@ -280,11 +279,11 @@ namespace NorreLia
                     m_Condition.TriggerParameter1.Type = ParameterTypes.WEEKDAY;
                     dataOk = true;
                     break;
-                case 3:
+                case Triggers.MONTH:
                     //By Month
                     string months = "";
 
-                    for (int i = 0; i < 12; i++)
+                    for (int i = 0; i < Tools.Months.Length; i++)
                     {
                         if (dataGridViewTriggerParameters.Rows[i].Cells[1].Value.ToString() == "True")
                         {
@@ -301,11 +300,11 @@ namespace NorreLia
                     m_Condition.TriggerParameter1.Type = ParameterTypes.MONTH;
                     dataOk = true;
                     break;
-                case 4:
+                case Triggers.STATE:
                     //By State
                     string states = "";
 
-                    for (int i = 0; i < 50; i++)
+                    for (int i = 0; i < Tools.USStates.Length; i++)
                     {
                         if (dataGridViewTriggerParameters.Rows[i].Cells[1].Value.ToString() == "True")
                         {
@@ -322,13 +321,13 @@ namespace NorreLia
                     m_Condition.TriggerParameter1.Type = ParameterTypes.STATE;
                     dataOk = true;
                     break;
-                case 5:
+                case Triggers.TEXT_EXISTS:
                     //Barcode Starts with
                     m_Condition.TriggerParameter1.Value = dataGridViewTriggerParameters.Rows[0].Cells[1].Value.ToString();
                     m_Condition.TriggerParameter1.Type = ParameterTypes.TEXT;
                     dataOk = true;
                     break;
-                case 6:
+                case Triggers.COUNT_LIMIT:
                     //Count Limit
                     if (Tools.IsValidInteger(dataGridViewTriggerParameters.Rows[0].Cells[1].Value.ToString()))
                     {
