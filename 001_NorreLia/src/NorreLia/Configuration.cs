@@ -44,7 +44,7 @@ namespace NorreLia
         }
         #endregion
 
-        #region Public Proprertis
+        #region Public Properties
         /// <summary>
         /// Returns by ref, so a caller can replace the shared instance, not just change its fields.
         /// </summary>
@@ -61,7 +61,7 @@ namespace NorreLia
         }
         #endregion
 
-        #region Utility Mehtods
+        #region Utility Methods
         /// <summary>
         /// Builds default values first, then overlays whatever the JSON file holds, so fields
         /// missing from the file keep their defaults.

@@ -25,7 +25,7 @@ namespace NorreLia
 
         //*********************************************************************
         //
-        //  Instance (public static proprerty)
+        //  Instance (public static property)
         //  Get instance of Configuration class
         //
         //  Outputs: static instance

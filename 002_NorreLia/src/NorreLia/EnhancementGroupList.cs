@@ -42,8 +42,7 @@ namespace NorreLia
         {
             get
             {
-                // This is never cleared in the code shown, so it stays true until something
-                // outside sets the flag.
+                // Nothing in the service sets the sent flag, so this stays true.
                 return !m_sentToService;
             }
         }
