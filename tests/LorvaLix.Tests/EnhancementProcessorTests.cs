@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>
-/// The rules that enhancing a print job rests on (S3), called from behind the licence check.
+/// The rules that enhancing a print job rests on, called from behind the licence check.
 /// </summary>
 public class EnhancementProcessorTests
 {

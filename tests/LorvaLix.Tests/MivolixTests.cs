@@ -14,7 +14,7 @@ using System.Xml;
 using Xunit;
 
 /// <summary>
-/// The library's jobs (L1 to L5), each run as its caller runs it. In the service's collection,
+/// The library's jobs, each run as its caller runs it. In the service's collection,
 /// because EscPos needs port 9100 and the spooler stand-in reads the process environment.
 /// </summary>
 [Collection("Service")]
@@ -46,7 +46,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L1_LoadBuildsTheConnectionNamedByType()
+    public void LoadBuildsTheConnectionNamedByType()
     {
         Assert.IsType<ConnectionEthernet>(Load("<Connection Type=\"ethernet\" Name=\"Net\" IP=\"127.0.0.1\" Port=\"9100\"/>"));
         Assert.IsType<ConnectionSerial>(Load("<Connection Type=\"Serial\" Port=\"/dev/ttyS0\" BaudRate=\"9600\" DataBits=\"8\" StopBit=\"1\"/>"));
@@ -57,7 +57,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L1_EthernetSendsToTheListener()
+    public void EthernetSendsToTheListener()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -94,7 +94,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L1_SerialReportsAPortThatCannotOpen()
+    public void SerialReportsAPortThatCannotOpen()
     {
         AConnection connection = Load("<Connection Type=\"Serial\" Port=\"/nonexistent/ttyS9\" BaudRate=\"9600\" Parity=\"Even\" DataBits=\"8\" StopBit=\"1\" HandShake=\"DTR\"/>");
         Assert.False(connection.Connect());
@@ -103,7 +103,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L1_APDSendsThroughTheSpooler()
+    public void APDSendsThroughTheSpooler()
     {
         AConnection connection = Load("<Connection Type=\"APD\" PrinterName=\"LocalPrinter\"/>");
         Assert.True(connection.Connect());
@@ -113,7 +113,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L2_EscPosTalksToAPeerOnPort9100()
+    public void EscPosTalksToAPeerOnPort9100()
     {
         Mivolix.EscPos.EscPos printer = new Mivolix.EscPos.EscPos("127.0.0.1");
         Assert.Equal(-1, printer.openPrinter());
@@ -138,7 +138,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L3_RawPrinterHelperWritesJobsAndDeletesThemAll()
+    public void RawPrinterHelperWritesJobsAndDeletesThemAll()
     {
         foreach (string job in new[] { "first", "second" })
         {
@@ -154,7 +154,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L4_LogFileWritesTheFileAndTheDelegate()
+    public void LogFileWritesTheFileAndTheDelegate()
     {
         List<string> shown = new List<string>();
         LogFile.AddLogDelegate(shown.Add);
@@ -178,7 +178,7 @@ public class MivolixTests : IDisposable
     }
 
     [Fact]
-    public void L5_ClientReadsTheListenersWholeReply()
+    public void ClientReadsTheListenersWholeReply()
     {
         MyTcpListener listener = new MyTcpListener(9101, true);
         listener.SetDataDelegate((data, length, from) => data == null ? null : Encoding.ASCII.GetBytes("reply to " + Encoding.ASCII.GetString(data, 0, length) + " from " + from));

@@ -28,7 +28,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S1_StartLogsBannerAndSettingsAndSavesThem()
+    public void StartLogsBannerAndSettingsAndSavesThem()
     {
         string log = ServiceHost.Command("getlogfile");
         Assert.Contains("Firewall rule added: False", log);
@@ -38,7 +38,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S2_PrintJobPassesThroughUnchangedInBypassAndWithoutLicence()
+    public void PrintJobPassesThroughUnchangedInBypassAndWithoutLicence()
     {
         const string job = "^XA^FO50,50^A0N,30,30^FDHello^FS^XZ";
         ServiceHost.Print(job);
@@ -53,14 +53,14 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S2_UnfinishedJobIsSentOnDisconnect()
+    public void UnfinishedJobIsSentOnDisconnect()
     {
         ServiceHost.Print("^XA^FO10,10^FDpartial");
         Assert.Equal("^XA^FO10,10^FDpartial", Encoding.ASCII.GetString(m_service.Documents(1).Single()));
     }
 
     [Fact]
-    public void S2_PreDataImageIsScaledToThePrinterResolution()
+    public void PreDataImageIsScaledToThePrinterResolution()
     {
         Assert.Equal("success", ServiceHost.Command("setservice", "{\"PrintingAppResolution\":100}"));
         m_service.ClearPrinter();
@@ -87,7 +87,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S4_SetServiceKeepsSettingsAndSendsLabelSettingsToPrinter()
+    public void SetServiceKeepsSettingsAndSendsLabelSettingsToPrinter()
     {
         Assert.Equal("success", ServiceHost.Command("setservice", "{\"LabelWidth\":2.5,\"LabelLength\":6}"));
         JObject settings = JObject.Parse(ServiceHost.Command("getservice"));
@@ -98,7 +98,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S5_GroupsAreKeptAndLoadedAgainAtStart()
+    public void GroupsAreKeptAndLoadedAgainAtStart()
     {
         string groups = "[{\"GroupName\":\"Christmas\",\"GroupConditionsOperator\":1,\"GroupConditions\":[],\"Rules\":[]}]";
         Assert.Equal("success", ServiceHost.Command("setconfig", groups));
@@ -117,7 +117,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S6_EulaConsentIsRecordedAndLicenceServerRefuses()
+    public void EulaConsentIsRecordedAndLicenceServerRefuses()
     {
         Assert.Equal("NoEULA", (string)JObject.Parse(ServiceHost.Command("getlicense"))["Status"]);
         // Activation before consent is refused.
@@ -139,7 +139,7 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S3_LicenceStoredWithoutTheServerDoesNotEnhance()
+    public void LicenceStoredWithoutTheServerDoesNotEnhance()
     {
         File.WriteAllText(Tools.FullFilename("License.json"), "{\"Status\":\"Licensed\",\"Key\":\"ABCD-1234\"}");
         try
@@ -159,14 +159,14 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S7_GetLogFileReturnsTheServiceLog()
+    public void GetLogFileReturnsTheServiceLog()
     {
         ServiceHost.Command("getservice");
         Assert.Contains("Command getservice from 127.0.0.1", Mivolix.Logging.LogFile.Retrieve());
     }
 
     [Fact]
-    public void S8_CommandFromAnotherMachineIsRefused()
+    public void CommandFromAnotherMachineIsRefused()
     {
         // This machine's own network address stands for another machine on the network.
         IPAddress address = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
@@ -182,13 +182,13 @@ public class ServiceTests : IClassFixture<ServiceHost>
     }
 
     [Fact]
-    public void S8_UnknownCommandIsAnError()
+    public void UnknownCommandIsAnError()
     {
         Assert.Equal("error: Unknown command 'printall'", ServiceHost.Command("printall"));
     }
 
     [Fact]
-    public void S9_ResolutionOfReceivedDataIsKept()
+    public void ResolutionOfReceivedDataIsKept()
     {
         ServiceHost.Print("^XA^S(CLR,Z,600^FO10,10^FDx^FS^XZ");
         m_service.Documents(1);

@@ -9,7 +9,7 @@ using Xunit;
 using static User;
 
 /// <summary>
-/// The client's start, its dialogs and the main window's groups (C1 to C5), against the service.
+/// The client's start, its dialogs and the main window's groups, against the service.
 /// </summary>
 [Collection("Client")]
 public class ClientTests
@@ -35,7 +35,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C1_StartRecordsEulaConsentThenAsksForTheLicenceKey()
+    public void StartRecordsEulaConsentThenAsksForTheLicenceKey()
     {
         ForgetLicence();
         string[] shown = new string[2];
@@ -62,7 +62,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C1_StartEndsWhenEulaIsDeclinedAndTheServiceIsDown()
+    public void StartEndsWhenEulaIsDeclinedAndTheServiceIsDown()
     {
         m_service.Stop();
         try
@@ -79,7 +79,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C2_KeyDialogShowsEachRefusal()
+    public void KeyDialogShowsEachRefusal()
     {
         ForgetLicence();
         Assert.True(new LicenseInfo().AcceptEULA());
@@ -106,7 +106,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C3_GroupsEditedInTheMainWindowReachTheService()
+    public void GroupsEditedInTheMainWindowReachTheService()
     {
         using (MainForm form = new MainForm())
         {
@@ -166,7 +166,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C4_ConditionEditorTakesTriggersAndRejectsBadInput()
+    public void ConditionEditorTakesTriggersAndRejectsBadInput()
     {
         using (FormEnhancementConditionEditor editor = new FormEnhancementConditionEditor(null))
         {
@@ -199,7 +199,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C5_RuleEditorMakesColorAndHighlightRulesAndRejectsEmptyFields()
+    public void RuleEditorMakesColorAndHighlightRulesAndRejectsEmptyFields()
     {
         foreach (Actions action in new[] { Actions.COLOR_TEXT, Actions.HIGHLIGHT_TEXT })
         {
@@ -245,7 +245,7 @@ public class ClientTests
     }
 
     [Fact]
-    public void C3_StripTextsWithoutAResourceEntryAreKept()
+    public void StripTextsWithoutAResourceEntryAreKept()
     {
         ToolStripMenuItem file = new ToolStripMenuItem("File");
         file.DropDownItems.Add(new ToolStripMenuItem("Plain entry") { ToolTipText = "Plain tip" });

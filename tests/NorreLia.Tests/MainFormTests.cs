@@ -10,7 +10,7 @@ using Xunit;
 using static User;
 
 /// <summary>
-/// The main window's file, service settings, licence, log and printer-queue jobs (C6 to C10),
+/// The main window's file, service settings, licence, log and printer-queue jobs,
 /// with the window created behind the licence check.
 /// </summary>
 [Collection("Client")]
@@ -37,7 +37,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void C6_GroupsFileSavedAndOpenedAgainHoldsTheSameGroups()
+    public void GroupsFileSavedAndOpenedAgainHoldsTheSameGroups()
     {
         string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
         using (MainForm form = new MainForm())
@@ -68,7 +68,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void C7_ServiceSettingsReachTheServiceAndThePrinter()
+    public void ServiceSettingsReachTheServiceAndThePrinter()
     {
         using (MainForm form = ShowMainForm("tabPageService"))
         {
@@ -93,7 +93,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void C8_LicenceStatusDeactivationRefusalAndRequestFile()
+    public void LicenceStatusDeactivationRefusalAndRequestFile()
     {
         string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".req");
         using (MainForm form = ShowMainForm("tabPageLicense"))
@@ -118,7 +118,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void C9_ServiceLogAndLastLogLineAreShown()
+    public void ServiceLogAndLastLogLineAreShown()
     {
         using (MainForm form = ShowMainForm("tabPageLog"))
         {
@@ -137,7 +137,7 @@ public class MainFormTests
     }
 
     [Fact]
-    public void C10_PrinterQueueShowsWhatInstallAndRemoveReturn()
+    public void PrinterQueueShowsWhatInstallAndRemoveReturn()
     {
         using (MainForm form = new MainForm())
         {
