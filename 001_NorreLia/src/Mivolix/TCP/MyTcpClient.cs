@@ -39,9 +39,6 @@ namespace Mivolix
             {
                 if (m_printerStream != null && m_TcpClient != null)
                 {
-                    // The sent data is decoded to ASCII here, but the result is not used further
-                    // on.
-                    string s = System.Text.Encoding.ASCII.GetString(data);
                     IPEndPoint endpoint = m_TcpClient.Client.RemoteEndPoint as IPEndPoint;
 
                     Logging.LogFile.WriteToLogFile("Sending " + data.Length + " bytes to printer at " + endpoint.Address.ToString(), "Info");
